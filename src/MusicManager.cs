@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class MusicManager : MonoBehaviour {
+	public static double audioPitch = 1;
+	/// <summary>
+	/// The clip to plan next; cleared once it is planned.
+	/// </summary>
+	public static AudioClip insertClip;
+	/// <summary>
+	/// Called with each planned clip and the seconds until it plays.
+	/// </summary>
+	public static System.Action<AudioClip, double> onPlanAudioClip;
+
+	public AudioSource[] sources;
+	/// <summary>
+	/// Seconds before the planned music ends within which the next clip is planned.
+	/// </summary>
+	public float planAhead = 2;
+
+	int next;
+	double end;
+
+	void Update () {
+		for (int i = 0; i < sources.Length; i++) {
+			sources[i].pitch = (float)audioPitch;
+		}
+		double now = AudioSettings.dspTime;
+		if (insertClip != null && end - now < planAhead) {
+			// Clips play back to back on alternating sources.
+			double start = System.Math.Max(end, now);
+			AudioClip clip = insertClip;
+			sources[next].clip = clip;
+			sources[next].PlayScheduled(start);
+			next = (next + 1) % sources.Length;
+			insertClip = null;
+			end = start + clip.length / audioPitch;
+			if (onPlanAudioClip != null) {
+				onPlanAudioClip(clip, start - now);
+			}
+		}
+	}
+}
