@@ -5,9 +5,6 @@ public class Controller : MonoBehaviour {
 
 	public static Controller main;
 	public static Vector2 cursorPos;
-	/// <summary>
-	/// True while the component is enabled; TrackManager waits for it.
-	/// </summary>
 	public static bool isEnable;
 
 	void Awake () {

@@ -2,19 +2,11 @@ using UnityEngine;
 
 public class MusicManager : MonoBehaviour {
 	public static double audioPitch = 1;
-	/// <summary>
-	/// The clip to plan next; cleared once it is planned.
-	/// </summary>
 	public static AudioClip insertClip;
-	/// <summary>
-	/// Called with each planned clip and the seconds until it plays.
-	/// </summary>
 	public static System.Action<AudioClip, double> onPlanAudioClip;
 
 	public AudioSource[] sources;
-	/// <summary>
-	/// Seconds before the planned music ends within which the next clip is planned.
-	/// </summary>
+	// Seconds before the planned music ends within which the next clip is planned.
 	public float planAhead = 2;
 
 	int next;
@@ -34,9 +26,7 @@ public class MusicManager : MonoBehaviour {
 			next = (next + 1) % sources.Length;
 			insertClip = null;
 			end = start + clip.length / audioPitch;
-			if (onPlanAudioClip != null) {
-				onPlanAudioClip(clip, start - now);
-			}
+			onPlanAudioClip?.Invoke(clip, start - now);
 		}
 	}
 }

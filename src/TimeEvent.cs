@@ -3,15 +3,10 @@ using UnityEngine.Events;
 using System.Collections;
 
 public class TimeEvent : MonoBehaviour {
-	/// <summary>
-	/// Seconds into the track's clip at pitch 1.
-	/// </summary>
+	// Seconds into the track's clip at pitch 1.
 	public float delay;
 	public UnityEvent onEvent = new UnityEvent();
 
-	/// <summary>
-	/// Called by TrackManager when the track's clip starts.
-	/// </summary>
 	public void StartEventWithDelay () {
 		StartCoroutine(EventCoroutine());
 	}

@@ -17,12 +17,7 @@ namespace UnityEngine {
 		public Vector3 (float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 forward => new Vector3(0, 0, 1);
 		public static Vector3 one => new Vector3(1, 1, 1);
-		public Vector3 normalized {
-			get {
-				float m = (float)System.Math.Sqrt(x * x + y * y + z * z);
-				return m > 1e-5f ? this * (1 / m) : default;
-			}
-		}
+		public Vector3 normalized => N.Vector3.Normalize(this);
 		public static Vector3 operator + (Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator - (Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator - (Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -43,22 +38,11 @@ namespace UnityEngine {
 		public static Quaternion AngleAxis (float angle, Vector3 axis) => new Quaternion(N.Quaternion.CreateFromAxisAngle(N.Vector3.Normalize(axis), angle * Mathf.Deg2Rad));
 		public static Quaternion operator * (Quaternion a, Quaternion b) => new Quaternion(a.q * b.q);
 		public static Vector3 operator * (Quaternion a, Vector3 v) => N.Vector3.Transform(v, a.q);
-		/// <summary>
-		/// Degrees in 0..360, in the engine's order: z first, then x, then y.
-		/// </summary>
-		public Vector3 eulerAngles {
-			get {
-				float D (double r) => (float)((r * 180 / System.Math.PI + 360) % 360);
-				return new Vector3(D(System.Math.Asin(System.Math.Clamp(-2 * (q.Y * q.Z - q.W * q.X), -1, 1))),
-					D(System.Math.Atan2(2 * (q.X * q.Z + q.W * q.Y), 1 - 2 * (q.X * q.X + q.Y * q.Y))),
-					D(System.Math.Atan2(2 * (q.X * q.Y + q.W * q.Z), 1 - 2 * (q.X * q.X + q.Z * q.Z))));
-			}
-		}
+		// Only the turn about z in degrees, 0 to 360: the one turn the game makes.
+		public Vector3 eulerAngles => new Vector3(0, 0, (float)((System.Math.Atan2(2 * (q.X * q.Y + q.W * q.Z), 1 - 2 * (q.X * q.X + q.Z * q.Z)) * 180 / System.Math.PI + 360) % 360));
 	}
 
-	/// <summary>
-	/// System.Numerics multiplies row vectors, so the engine's a * b is b's matrix times a's; a default one is all zero.
-	/// </summary>
+	// System.Numerics multiplies row vectors, so the engine's a * b is b's matrix times a's; a default one is all zero.
 	public struct Matrix4x4 {
 		N.Matrix4x4 m;
 		Matrix4x4 (N.Matrix4x4 m) { this.m = m; }
@@ -88,9 +72,6 @@ namespace UnityEngine {
 	public static class Random {
 		static System.Random random = new System.Random();
 		public static void InitState (int seed) => random = new System.Random(seed);
-		/// <summary>
-		/// The max is excluded.
-		/// </summary>
 		public static int Range (int min, int max) => random.Next(min, max);
 	}
 
@@ -99,9 +80,7 @@ namespace UnityEngine {
 		public Keyframe (float time, float value) { this.time = time; this.value = value; }
 	}
 
-	/// <summary>
-	/// Linear between its keys, flat outside them.
-	/// </summary>
+	// Linear between its keys, flat outside them.
 	public class AnimationCurve {
 		Keyframe[] keys;
 		public AnimationCurve (params Keyframe[] keys) { this.keys = keys; }

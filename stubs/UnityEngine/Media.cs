@@ -26,9 +26,6 @@ namespace UnityEngine {
 	public class Mesh : Object { }
 
 	public static class Graphics {
-		/// <summary>
-		/// Every draw since the caller last cleared the list.
-		/// </summary>
 		public static List<(Mesh mesh, Matrix4x4[] matrices)> draws = new List<(Mesh, Matrix4x4[])>();
 		public static void DrawMeshInstanced (Mesh mesh, int submeshIndex, Material material, Matrix4x4[] matrices) => draws.Add((mesh, matrices));
 	}
@@ -40,9 +37,7 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public float pitch = 1;
-		/// <summary>
-		/// Stands in for the sound device: what GetSpectrumData hands out.
-		/// </summary>
+		// Stands in for the sound device: what GetSpectrumData hands out.
 		public float[] spectrum = new float[0];
 		double start = double.PositiveInfinity;
 

@@ -8,9 +8,6 @@ namespace UnityEngine {
 	public class Object {
 		public string name = "";
 
-		/// <summary>
-		/// Copies the object with shallow copies of its components and its children, then wakes the copies.
-		/// </summary>
 		public static GameObject Instantiate (GameObject original) {
 			var woken = new List<MonoBehaviour>();
 			GameObject copy = Copy(original, null, woken);
@@ -40,9 +37,7 @@ namespace UnityEngine {
 		internal List<Component> components = new List<Component>();
 		bool prefab;
 
-		/// <summary>
-		/// A prefab is an asset: the frame call does not run it, only its Instantiate copies.
-		/// </summary>
+		// A prefab is an asset: the frame call does not run it, only its Instantiate copies.
 		public GameObject (string name = "", bool prefab = false) {
 			this.name = name;
 			this.prefab = prefab;
@@ -66,9 +61,7 @@ namespace UnityEngine {
 		internal void Send (string message) => GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
 	}
 
-	/// <summary>
-	/// Keeps world values; SetParent only records the hierarchy, so a parent does not move its children.
-	/// </summary>
+	// Keeps world values; SetParent only records the hierarchy, so a parent does not move its children.
 	public class Transform : Component {
 		public Vector3 position;
 		public Quaternion rotation = Quaternion.identity;

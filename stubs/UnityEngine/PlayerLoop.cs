@@ -3,17 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	/// <summary>
-	/// Does the engine's part: Update runs one frame of every live MonoBehaviour, then moves the coroutines on.
-	/// </summary>
+	// Does the engine's part: Update runs one frame of every live MonoBehaviour, then moves the coroutines on.
 	public static class PlayerLoop {
 		static List<MonoBehaviour> live = new List<MonoBehaviour>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		static int frame;
 
-		/// <summary>
-		/// Starts from an empty scene: no behaviours, coroutines, draws, axes or globals, and the clock at 0.
-		/// </summary>
 		public static void Clear () {
 			live.Clear();
 			coroutines.Clear();
