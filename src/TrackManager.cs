@@ -111,7 +111,7 @@ public class TrackManager : MonoBehaviour {
 			if (sequences[ind].clip == clip) {
 				GameObject go = Instantiate(sequences[ind].prefab);
 				if (sequences[ind].name == "Checkpoint") {
-					checkpointTrack = go.GetComponentInChildren<TrackPath>();
+					checkpointPath = go.GetComponentInChildren<TrackPath>();
 				}
 				// Placed where the track will have moved by the time the clip starts, e.g. delay 2
 				// at trackSpeed 30 gives 60 units ahead.
@@ -149,10 +149,10 @@ public class TrackManager : MonoBehaviour {
 		timeEvent.StartEventWithDelay();
 	}
 
-	static TrackPath checkpointTrack;
+	static TrackPath checkpointPath;
 	public static void AdaptCheckPointSize () {
 		// e.g. pitch 1.2 gives floor(60 + 115) = 175 segments.
-		checkpointTrack.length = Mathf.FloorToInt(50 * (float)MusicManager.audioPitch + 115);
+		checkpointPath.length = Mathf.FloorToInt(50 * (float)MusicManager.audioPitch + 115);
 	}
 
 	/// <summary>
